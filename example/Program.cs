@@ -24,7 +24,8 @@ namespace FaultEncoder.Example
             byte[] fileData = File.ReadAllBytes(args[0]);
             List<ValueAttribute> attributes = new List<ValueAttribute>();
             List<FileContentElement> elements = new List<FileContentElement>();
-            for (int i = 0; i < int.Parse(args[1]); i++)
+            int elementCount = int.Parse(args[1]);
+            for (int i = 0; i < elementCount; i++)
             {
                 attributes.Add(new ValueAttribute());
                 elements.Add(new FileContentElement(attributes[i]));
