@@ -164,23 +164,23 @@ namespace FaultEncoder
             firstDataIndex += _BASIC_CONTEXT_SIZE;
 
             // Retrieve specific context
-            int currentEltIndex = firstDataIndex;
-            int currentDataIndex = firstEltIndex;
+            int currentDataIndex = firstDataIndex;
+            int currentContentEltIndex = firstEltIndex;
             // The loop bound is the fixed extended file size, not fileData.Length. The caller only
             // gets here when the element count is above 40, and CanWriteData pairs that with the
             // 75-element layout.
-            while (currentEltIndex < _EXTENDED_FILE_SIZE)
+            while (currentDataIndex < _EXTENDED_FILE_SIZE)
             {
                 //Retrieve file element and attribute
-                currentContentElt = fileContent[currentDataIndex];
+                currentContentElt = fileContent[currentContentEltIndex];
                 if (currentContentElt != null)
                 {
                     currentAttribute = currentContentElt.GetAttribute();
 
                     // Retrieve value from data
-                    if (currentEltIndex + 1 <= fileData.Length)
+                    if (currentDataIndex + 1 <= fileData.Length)
                     {
-                        currentValue = (ushort)((fileData[currentEltIndex] << 8) + fileData[currentEltIndex + 1]);
+                        currentValue = (ushort)((fileData[currentDataIndex] << 8) + fileData[currentDataIndex + 1]);
                     }
                     else
                     {
@@ -196,8 +196,8 @@ namespace FaultEncoder
                 }
 
                 // Increase indexes
-                currentEltIndex += 2;
-                currentDataIndex++;
+                currentDataIndex += 2;
+                currentContentEltIndex++;
             }
         }
 
