@@ -36,13 +36,13 @@ namespace FaultEncoder
                 {
                     if (fileToWriteOn != null)
                     {
-                        int _basicContextEltNumber = _BASIC_CONTEXT_NUMBER * _BASIC_CONTEXT_PARAMETERS_NUMBER;
-                        int _extendedContextEltNumber = _basicContextEltNumber + _EXTENDED_CONTEXT_PARAMETERS_NUMBER;
+                        int basicContextEltNumber = _BASIC_CONTEXT_NUMBER * _BASIC_CONTEXT_PARAMETERS_NUMBER;
+                        int extendedContextEltNumber = basicContextEltNumber + _EXTENDED_CONTEXT_PARAMETERS_NUMBER;
 
                         IList<FileContentElement> fileContent = fileToWriteOn.GetContent();
                         // The content must have 40 elements (basic) or 75 (40 + 35 extended). This
                         // keeps every index used by WriteInFile within the list.
-                        if (fileContent.Count == _basicContextEltNumber || fileContent.Count == _extendedContextEltNumber)
+                        if (fileContent.Count == basicContextEltNumber || fileContent.Count == extendedContextEltNumber)
                         {
                             canWriteData = true;
                         }
