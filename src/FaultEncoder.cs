@@ -63,7 +63,7 @@ namespace FaultEncoder
                 // Retrieve basic context
                 int basicEltIndex = 0;
                 int basicDataIndex = 0;
-                for (int i = 1; i < 1 + _BASIC_CONTEXT_NUMBER; i++)
+                for (int i = 0; i < _BASIC_CONTEXT_NUMBER; i++)
                 {
                     RetrieveBasicContext(fileContent, basicEltIndex, fileData, basicDataIndex);
 
